@@ -55,9 +55,8 @@ namespace DisplayAlign.Services
         {
             using (FileStream stream = File.OpenRead(path))
             {
-                object value = Serializer.ReadObject(stream);
                 // A JSON null or a different root type yields null here and is rejected below.
-                LayoutProfile profile = value as LayoutProfile;
+                LayoutProfile profile = Serializer.ReadObject(stream) as LayoutProfile;
                 if (profile == null)
                 {
                     throw new SerializationException("布局文件内容为空或格式不正确。");
